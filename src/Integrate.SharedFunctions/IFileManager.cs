@@ -1,0 +1,10 @@
+namespace Integrate.SharedFunctions
+{
+    public interface IFileManager
+    {
+        string[] GetDirectories(string path);
+        string GetAppnameFromPath(string path);
+        void DeleteDirectory(string path, bool recursive);
+        void DeleteFile(string path);
+    }
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace Integrate.SharedFunctions
+{
+    public interface IMivabexServiceController
+    {
+        Task StopService(string serviceName, int timeout);
+        Task StartService(string serviceName, int timeout);
+    }
+}
