@@ -32,10 +32,11 @@ namespace Integrate.SharedFunctions
             var target = FileManager.ToLocalPath(targetPath);
             _log.DebugLogMessage($"{nameof(UpdateHandler)} : {nameof(ReplaceDirectory)}", $"Replacing {target} with the files of {source}.");
 
+            var files = Directory.GetFiles(source, "*", SearchOption.AllDirectories);
             if (Directory.Exists(target))
                 Directory.Delete(target, true);
             Directory.CreateDirectory(target);
-            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            foreach (var file in files)
             {
                 var copy = target + file.Substring(source.Length);
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));

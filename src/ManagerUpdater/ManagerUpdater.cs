@@ -68,16 +68,18 @@ namespace ManagerUpdater
             catch (Exception ex)
             {
                 _log.LogError($"{nameof(ManagerUpdater)} : {nameof(Start)}", $"Unknown exception thrown when attempting operation. Args {args}. Exception {ex}.");
+                await StartService(MivabexServices.Manager);
+                Stop(1);
             }
             
             Stop();
         }
     
-        void Stop()
+        void Stop(int exitCode = 0)
         {
             _log.LogMessage($"{nameof(ManagerUpdater)} : {nameof(Stop)}", $"Stopping {MivabexServices.ManagerUpdater}.");
             _cancellationTokenSource.Cancel();
-            Environment.Exit(0);
+            Environment.Exit(exitCode);
         }
 
         async Task StopServices(string[] services)

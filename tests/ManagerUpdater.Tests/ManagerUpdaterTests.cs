@@ -42,6 +42,16 @@ namespace ManagerUpdater.Tests
         }
 
         [Fact]
+        public void InstallThatFailsRestartsManagerAndExitsWithError()
+        {
+            var root = Lay("services/Manager=Running", Bin + "Manager/app.exe=old");
+
+            Assert.Contains("DirectoryNotFoundException", Run(root, "mono", Exe + " -install", 1));
+
+            Assert.Equal("Running", Read(root, "services/Manager"));
+        }
+
+        [Fact]
         public void RollbackRestoresInstalledAppsAndEmptiesBackups()
         {
             var root = Lay(Bin + "Manager/app.exe=new", Bin + "Manager/added.dll=new", Backups + "Manager/app.exe=old", Backups + "Removed/app.exe=old");
@@ -66,13 +76,13 @@ namespace ManagerUpdater.Tests
         }
 
         [Theory]
-        [InlineData("mono", "", "-check", "No update or backup files found")]
-        [InlineData("setpriv", "--reuid=65534 --regid=65534 --clear-groups mono", "-install", "Application does not have administrator rights")]
-        public void StartChecksStopBeforeAnyUpdate(string command, string asUser, string args, string message)
+        [InlineData("mono", "", "-check", 1, "No update or backup files found")]
+        [InlineData("setpriv", "--reuid=65534 --regid=65534 --clear-groups mono", "-install", 0, "Application does not have administrator rights")]
+        public void StartChecksStopBeforeAnyUpdate(string command, string asUser, string args, int exitCode, string message)
         {
             var root = Lay("services/Manager=Running", Bin + "Manager/app.exe=old", Updates + "Manager/app.exe=new");
 
-            Assert.Contains(message, Run(root, command, $"{asUser} {Exe} {args}"));
+            Assert.Contains(message, Run(root, command, $"{asUser} {Exe} {args}", exitCode));
 
             Assert.Equal("old", Read(root, Bin + "Manager/app.exe"));
             Assert.Equal("new", Read(root, Updates + "Manager/app.exe"));
@@ -91,14 +101,14 @@ namespace ManagerUpdater.Tests
             return root;
         }
 
-        static string Run(string root, string command, string args)
+        static string Run(string root, string command, string args, int exitCode = 0)
         {
             var start = new ProcessStartInfo(command, args) { WorkingDirectory = root, UseShellExecute = false, RedirectStandardOutput = true };
             using (var process = Process.Start(start))
             {
                 var output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
+                Assert.Equal(exitCode, process.ExitCode);
                 return output;
             }
         }
