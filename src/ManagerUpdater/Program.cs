@@ -8,8 +8,7 @@ namespace ManagerUpdater
         static async Task Main(string[] args)
         {
             var managerUpdater = new ManagerUpdater();
-            var appName = nameof(ManagerUpdater);
-            Console.WriteLine("Starting " + appName + " from console");
+            Console.WriteLine("Starting " + nameof(ManagerUpdater) + " from console");
             await managerUpdater.Start(args);
         }
     }
