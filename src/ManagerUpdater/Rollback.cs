@@ -14,9 +14,9 @@ namespace ManagerUpdater
         {
             var apps = FileManager.GetDirectories("C:\\Mivabex\\Integrate\\bin\\").Select(p => FileManager.GetAppnameFromPath(p));
 
-            foreach (var service in FilePaths)
+            foreach (var backupPath in FilePaths)
             {
-                var appName = FileManager.GetAppnameFromPath(service);
+                var appName = FileManager.GetAppnameFromPath(backupPath);
                 
                 RunningLog.DebugLogMessage($"{nameof(Rollback)} : {nameof(Start)}", $"Rolling back {appName}...");
              
